@@ -43,9 +43,9 @@ public class contractDrop : MonoBehaviour
                 {
                     PlayerPrefs.SetInt("stat_contr", PlayerPrefs.GetInt("stat_contr", 0) + 1);
                     webService.singleton.sendUpdate("contracts", PlayerPrefs.GetInt("stat_contr"));
-                    Social.ReportScore((long)PlayerPrefs.GetFloat("stat_contr", 0), "grp.contractsdone", crateComposer.singleton.reportScore);
+                    Social.ReportScore((long)PlayerPrefs.GetInt("stat_contr", 0), "grp.contractsdone", crateComposer.singleton.reportScore);
 
-                    if (PlayerPrefs.GetFloat("stat_contr") > 49)
+                    if (PlayerPrefs.GetInt("stat_contr") > 49)
                         Social.ReportProgress("grp.sign_here", 100, crateComposer.singleton.reportScore);
 
                 }

@@ -413,6 +413,8 @@ public class crateComposer : MonoBehaviour
                             }
                         }
 
+                        invAccess.transform.GetChild(c).GetComponent<itemBase>().itemClass = 0;
+
                         // Items not found in any crate folder fall back to the gold badge
                         // textures; a name ending in "gold" marks the slot as class 4.
                         if (t == null)
@@ -425,9 +427,6 @@ public class crateComposer : MonoBehaviour
                         if (t)
                         {
                             invAccess.transform.GetChild(c).GetComponent<itemBase>().item_name = o.name;
-                            // itemClass is reset to 0 here, after the gold branch may have set it
-                            // to 4.
-                            invAccess.transform.GetChild(c).GetComponent<itemBase>().itemClass = 0;
                             invAccess.transform.GetChild(c).GetComponent<itemBase>().buildSprite(o.name, t, o.state);
                             invAccess.transform.GetChild(c).GetChild(0).GetComponent<Image>().enabled = true;
                             invAccess.transform.GetChild(c).GetComponent<itemBase>().strange = o.strange;
@@ -588,7 +587,7 @@ public class crateComposer : MonoBehaviour
     public void openCrate(string crate, string key, int order)
     {
         PlayerPrefs.SetInt("stat_unb", PlayerPrefs.GetInt("stat_unb", 0) + 1);
-        if (PlayerPrefs.GetFloat("stat_unb") > 4999)
+        if (PlayerPrefs.GetInt("stat_unb") > 4999)
         {
             Social.ReportProgress("grp.lot_unbox", 100.0f, singleton.reportScore);
         }
@@ -835,7 +834,7 @@ public class crateComposer : MonoBehaviour
 
         foreach (ItemDB itm in badgeItems)
         {
-            if (itm.unusual == 1)
+            if (itm.unusual > 0)
             {
                 un = true;
             }
