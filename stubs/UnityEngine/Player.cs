@@ -143,7 +143,8 @@ namespace UnityEngine
 		static void show(Transform transform, int depth)
 		{
 			IEnumerable<string> parts = transform.gameObject.components.Select(c => c.describe()).Where(d => d != null);
-			output.WriteLine(new string(' ', depth * 2) + string.Join(" ", new[] { transform.name }.Concat(parts)));
+			string hidden = transform.gameObject.activeInHierarchy ? string.Empty : " (inactive)";
+			output.WriteLine(new string(' ', depth * 2) + string.Join(" ", new[] { transform.name + hidden }.Concat(parts)));
 			foreach (Transform child in transform.children.Where(c => c.gameObject.activeSelf))
 			{
 				show(child, depth + 1);

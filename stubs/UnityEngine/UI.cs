@@ -8,10 +8,17 @@ namespace UnityEngine.UI
 {
 	public class Text : MonoBehaviour
 	{
-		public string text = string.Empty;
+		string _text = string.Empty;
 		public Color color = Color.white;
 		public Font font;
 		public int fontSize = 14;
+
+		// Null is kept as an empty text, as in the engine.
+		public string text
+		{
+			get => _text;
+			set => _text = value ?? string.Empty;
+		}
 
 		internal override string describe() => "\"" + text.Replace("\r", "").Replace("\n", "\\n") + "\"";
 	}
