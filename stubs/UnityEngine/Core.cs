@@ -111,7 +111,7 @@ namespace UnityEngine
 
 		// The int form leaves out max; the float form takes it in.
 		public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
-		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+		public static float Range(float min, float max) => min + (float)(random.Next(int.MaxValue) / (double)(int.MaxValue - 1)) * (max - min);
 	}
 
 	public struct Color

@@ -42,7 +42,7 @@ namespace UnityEngine
 			string line;
 			while (!quitting && (line = input.ReadLine()) != null)
 			{
-				Execute(line);
+				call(() => Execute(line));
 			}
 		}
 
@@ -75,14 +75,13 @@ namespace UnityEngine
 					call(button.onClick.Invoke);
 					break;
 				case "send":
-					target.SendMessage(arg(2), words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
+					target.SendMessage(arg(2), arg(3));
 					break;
 				case "active":
 					target.SetActive(bool.Parse(arg(2)));
 					break;
 				case "set":
-					string value = line.Trim().Split(' ', 3)[2];
-					call(() => setValue(target, value));
+					setValue(target, line.Trim().Split(' ', 3)[2]);
 					break;
 				case "wait":
 					for (int i = 0; i < Math.Round(float.Parse(arg(1), CultureInfo.InvariantCulture) / frameTime); i++)
