@@ -71,19 +71,6 @@ public class crateDrops : MonoBehaviour
 	Sprite getSprite(Drops item)
 	{
 		string id = item.id + (item.state > 0 ? "_" + qli[item.state] : string.Empty);
-		foreach (crateComposer.TexturePool tex in crateComposer.singleton.texturePool)
-		{
-			if (tex.id == id)
-			{
-				return tex.sprite;
-			}
-		}
-
-		Texture2D texture = Resources.Load<Texture2D>("files/" + name + "/" + id);
-		crateComposer.TexturePool _new = new crateComposer.TexturePool();
-		_new.id = id;
-		_new.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-		crateComposer.singleton.texturePool.Add(_new);
-		return _new.sprite;
+		return itemBase.pooledSprite(id, () => Resources.Load<Texture2D>("files/" + name + "/" + id));
 	}
 }

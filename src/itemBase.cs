@@ -27,27 +27,29 @@ public class itemBase : MonoBehaviour
 	/// </summary>
 	public void buildSprite(string name, Texture2D texture, int state)
 	{
-		string id = name + (state > 0 ? "_" + crateDrops.qli[state] : string.Empty);
-		Sprite sprite = null;
+		Sprite sprite = pooledSprite(name + (state > 0 ? "_" + crateDrops.qli[state] : string.Empty), () => texture);
+		transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = sprite;
+		transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = true;
+	}
+
+	// The sprite pooled in crateComposer.texturePool under the id, made from the texture that load
+	// gives where there is none yet.
+	public static Sprite pooledSprite(string id, System.Func<Texture2D> load)
+	{
 		foreach (crateComposer.TexturePool tex in crateComposer.singleton.texturePool)
 		{
 			if (tex.id == id)
 			{
-				sprite = tex.sprite;
+				return tex.sprite;
 			}
 		}
 
-		if (sprite == null)
-		{
-			sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-			crateComposer.TexturePool _new = new crateComposer.TexturePool();
-			_new.id = id;
-			_new.sprite = sprite;
-			crateComposer.singleton.texturePool.Add(_new);
-		}
-
-		transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = sprite;
-		transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = true;
+		Texture2D texture = load();
+		crateComposer.TexturePool _new = new crateComposer.TexturePool();
+		_new.id = id;
+		_new.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+		crateComposer.singleton.texturePool.Add(_new);
+		return _new.sprite;
 	}
 
 	void selectItem()

@@ -199,7 +199,7 @@ namespace UnityEngine
 
 		public void StartCoroutine(IEnumerator routine)
 		{
-			Player.startCoroutine(routine);
+			Player.step(routine);
 		}
 
 		public void StartCoroutine(string methodName)

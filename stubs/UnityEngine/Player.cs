@@ -198,13 +198,8 @@ namespace UnityEngine
 			return GameObject.roots.ToList().SelectMany(r => r.transform.walk()).Where(t => t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.components.OfType<MonoBehaviour>()).ToList();
 		}
 
-		internal static void startCoroutine(IEnumerator routine)
-		{
-			step(routine);
-		}
-
 		// Runs the coroutine up to its next yield; a WWW that it yields is complete by the next frame.
-		static void step(IEnumerator routine)
+		internal static void step(IEnumerator routine)
 		{
 			call(() =>
 			{
