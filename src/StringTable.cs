@@ -40,11 +40,14 @@ public class StringTable : MonoBehaviour {
 
 		for (int j = 0; j < crates.transform.childCount; j++)
 		{
-			foreach (var item in crates.transform.GetChild(j).GetComponent<crateDrops>().drops)
+			if (crates.transform.GetChild(j).GetComponent<crateDrops>() != null)
 			{
-				if (item.id == id)
+				foreach (var item in crates.transform.GetChild(j).GetComponent<crateDrops>().drops)
 				{
-					return item.name;
+					if (item.id == id)
+					{
+						return item.name;
+					}
 				}
 			}
 		}

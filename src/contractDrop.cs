@@ -61,7 +61,7 @@ public class contractDrop : MonoBehaviour
         bool loaded = true;
         foreach (crateComposer.TexturePool tex in crateComposer.singleton.texturePool)
         {
-            if (tex.id + "_new" == item.id || tex.id == item.id)
+            if (tex.id + "_new" == item.id || tex.id == item.id || tex.id == item.id + q)
             {
                 Sprite img = tex.sprite;
                 item.spr = img;

@@ -222,9 +222,9 @@ public class crateComposer : MonoBehaviour
     {
         PlayerPrefs.SetFloat("volume", vol);
 
-        GameObject.Find("playsound").GetComponent<AudioSource>().volume = vol;
-        GameObject.Find("selectsound").GetComponent<AudioSource>().volume = vol;
-        GameObject.Find("picksound").GetComponent<AudioSource>().volume = vol;
+        GameObject.Find("playsound").GetComponent<AudioSource>().volume = vol * 0.7f;
+        GameObject.Find("selectsound").GetComponent<AudioSource>().volume = vol * 0.7f;
+        GameObject.Find("picksound").GetComponent<AudioSource>().volume = vol * 0.7f;
     }
 
     public void exitGame()
@@ -543,9 +543,9 @@ public class crateComposer : MonoBehaviour
     /// </summary>
     public int CalculateChild(itemBase obj)
     {
-        for (int i = 0; i < obj.transform.childCount; i++)
+        for (int i = 0; i < obj.transform.parent.childCount; i++)
         {
-            if (obj.transform.GetChild(i) == obj)
+            if (obj.transform.parent.GetChild(i) == obj.transform)
             {
                 return i;
             }
@@ -918,7 +918,7 @@ public class crateComposer : MonoBehaviour
         crates++;
         // A new random target is drawn on every call, so the interval between interstitial ads
         // varies rather than being fixed.
-        if (crates == UnityEngine.Random.Range(5, 10))
+        if (crates >= UnityEngine.Random.Range(5, 10))
         {
             isTurboMode = false;
             if (Advertisement.IsReady())
@@ -934,7 +934,7 @@ public class crateComposer : MonoBehaviour
         if (Advertisement.IsReady())
         {
             isTurboMode = true;
-            Advertisement.Show();
+            Advertisement.Show(new ShowOptions { resultCallback = HandleShowResult });
         }
     }
 

@@ -31,7 +31,7 @@ public class itemStore : MonoBehaviour {
 		isStrange = crateComposer.singleton.isStrange;
 		isUnusual = crateComposer.singleton.isUnusual;
 		string url = "http://steamcommunity.com/market/priceoverview/?currency=1&appid=440&market_hash_name=" + 
-			Uri.EscapeUriString((isStrange?"Strange ":"")+(isUnusual?"Unusual ":"") + Name + (Type!=0?" (" + states[Type] + ")":""));
+			Uri.EscapeDataString((isStrange?"Strange ":"")+(isUnusual?"Unusual ":"") + Name + (Type!=0?" (" + states[Type] + ")":""));
 		url = url.Replace("(","%28");
 		url = url.Replace(")","%29");
 
@@ -40,6 +40,8 @@ public class itemStore : MonoBehaviour {
 		try{
 			if(JsonUtility.FromJson<itemData>(web.text).success){
 				priceLabel.text = JsonUtility.FromJson<itemData>(web.text).lowest_price ?? "Priceless!!!";
+			}else{
+				GetComponent<Text>().text = "Not Found :(";
 			}
 		}catch(Exception){
 			GetComponent<Text>().text = "Not Found :(";

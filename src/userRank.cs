@@ -26,7 +26,7 @@ public class userRank : MonoBehaviour
 		stat.text = "No Stat";
 
 		pos = transform.GetChild(3).GetComponent<Text>();
-		pos.text = "#" + ((PlayerPrefs.GetInt("rank_page", 1) - 1) * 10 + Convert.ToInt32 (this.name)).ToString ();
+		pos.text = "#" + ((PlayerPrefs.GetInt("RankPage", 1) - 1) * 10 + Convert.ToInt32 (this.name)).ToString ();
 	}
 	
 	public void setPlayer(string nick, string amount, string avatar)
@@ -45,7 +45,7 @@ public class userRank : MonoBehaviour
 		www.LoadImageIntoTexture (tex);
 
 		icon.color = new Color(1,1,1,1);
-		icon.sprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.width), new Vector2(0,0), 100);
+		icon.sprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.height), new Vector2(0,0), 100);
 	}
 
 }

@@ -142,7 +142,7 @@ public class InventoryTests
 	public void settings_are_kept_for_the_next_start()
 	{
 		start("send Coordinator setVolume 0.5", "send Coordinator setCheckOut true", "send Coordinator setDelete false");
-		Assert.Equal(0.5f, GameObject.Find("picksound").GetComponent<AudioSource>().volume);
+		Assert.Equal(0.5f * 0.7f, GameObject.Find("picksound").GetComponent<AudioSource>().volume);
 		string opened = play("send Coordinator rateThisApp", "send Coordinator openScoreboard", "send Coordinator exitGame", "show");
 		Assert.Contains("OpenURL https://play.google.com", opened);
 		Assert.Contains("Social.ShowLeaderboardUI", opened);
@@ -181,6 +181,13 @@ public class InventoryTests
 		give("harbor_crate", "harbor_key");
 		play("click " + grid + "0", "send Coordinator takeKeys", "send Coordinator doOpenCrate");
 		Assert.Equal(turbo - 1, PlayerPrefs.GetInt("turboMode"));
+		PlayerPrefs.SetInt("turboMode", 0);
+		play("send Coordinator doTurbo");
+		Assert.InRange(PlayerPrefs.GetInt("turboMode"), 3, 6);
+
+		// An interstitial comes after at most 9 openings, every time.
+		string ads = play(Enumerable.Repeat("send Coordinator doAd", 100).ToArray());
+		Assert.True(ads.Split("Advertisement.Show interstitial").Length > 11);
 
 		Advertisement.result = ShowResult.Skipped;
 		play("active Coordinator/checkOutPanel true", "click Coordinator/store/items/itemadb", "send Coordinator doPurchase");

@@ -85,6 +85,10 @@ public class OnlineTests : IClassFixture<webServer>
 
 		play("set Leaderboard/register/id 42", "send Leaderboard verifyRegister");
 		Assert.Equal("", PlayerPrefs.GetString("steamid"));
+
+		PlayerPrefs.SetInt("RankPage", 2);
+		restart("set Leaderboard/register/id 76561190000000002", "send Leaderboard verifyRegister");
+		Assert.Equal("#11", text("Leaderboard/board/ranks/1/pos"));
 	}
 
 	[Fact]
@@ -95,7 +99,7 @@ public class OnlineTests : IClassFixture<webServer>
 		play("click Coordinator/main/inventory/grid/0", "send Coordinator/options/price startPerform");
 		Assert.Equal("$0.12", text("Coordinator/options/price"));
 		play("click Coordinator/main/inventory/grid/1", "send Coordinator/options/price startPerform");
-		Assert.Equal("Loading...", text("Coordinator/options/price"));
+		Assert.Equal("Not Found :(", text("Coordinator/options/price"));
 
 		server.Dispose();
 		try

@@ -26,6 +26,7 @@ namespace UnityEngine.Advertisements
 		public static bool IsReady() => initialized;
 		public static bool IsReady(string placementId) => initialized;
 		public static void Show() => Show("interstitial", null);
+		public static void Show(ShowOptions showOptions) => Show("video", showOptions);
 
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
