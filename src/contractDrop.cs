@@ -10,66 +10,59 @@ public class contractDrop : MonoBehaviour
 
     public crateDrops.Drops returnItem(int quality, bool drop = false, string crate = "")
     {
-        string name = string.Empty;
-        List<crateDrops.Drops> d = new List<crateDrops.Drops>();
+        List<crateDrops.Drops> candidates = new List<crateDrops.Drops>();
         // The crate is looked up by name among the children of this object's parent, and only its
         // drops with the requested quality are candidates.
-        foreach (crateDrops.Drops r in (transform.parent.Find(crate).GetComponent<crateDrops>().drops))
+        foreach (crateDrops.Drops r in transform.parent.Find(crate).GetComponent<crateDrops>().drops)
         {
             if (r.quality == quality)
-                d.Add(r);
+                candidates.Add(r);
         }
+        crateDrops.Drops picked = candidates[Random.Range(0, candidates.Count)];
+        crateDrops.Drops drps = new crateDrops.Drops();
+        drps.quality = quality;
+        drps.item_class = picked.item_class;
+        // Only item_class 2 gets a state. Drops get 3 or 4 because the integer
+        // Random.Range excludes its max, contracts get 1, and other classes get 0.
+        drps.state = (picked.item_class == 2 ? (drop ? Random.Range(3, 5) : 1) : 0);
+        drps.id = picked.id;
+        // Random.Range(1, 100) gives 1 to 99, so about 19 in 99 contract items are
+        // strange. Drops never are.
+        drps.strange = (drop ? 0 : ((Random.Range(1, 100) <= 80) ? 0 : 1));
+        drps.name = StringTable.singleton.getItemString(picked.id);
+
+        createImage(drps);
+
+        // Only contracts, not drops, update the counter, the online service and the
+        // leaderboards.
+        if (!drop)
         {
-            crateDrops.Drops d2 = d[Random.Range(0, d.Count)];
-            name = d2.id;
-            {
-                crateDrops.Drops drps = new crateDrops.Drops();
-                drps.quality = quality;
-                drps.item_class = d2.item_class;
-                // Only item_class 2 gets a state. Drops get 3 or 4 because the integer
-                // Random.Range excludes its max, contracts get 1, and other classes get 0.
-                drps.state = (d2.item_class == 2 ? (drop ? Random.Range(3, 5) : 1) : 0);
-                drps.id = name;
-                // Random.Range(1, 100) gives 1 to 99, so about 19 in 99 contract items are
-                // strange. Drops never are.
-                drps.strange = (drop ? 0 : ((Random.Range(1, 100) <= 80) ? 0 : 1));
-                drps.name = StringTable.singleton.getItemString(name);
+            PlayerPrefs.SetInt("stat_contr", PlayerPrefs.GetInt("stat_contr", 0) + 1);
+            webService.singleton.sendUpdate("contracts", PlayerPrefs.GetInt("stat_contr"));
+            Social.ReportScore(PlayerPrefs.GetInt("stat_contr", 0), "grp.contractsdone", crateComposer.singleton.reportScore);
 
-                createImage(drps);
+            if (PlayerPrefs.GetInt("stat_contr") > 49)
+                Social.ReportProgress("grp.sign_here", 100, crateComposer.singleton.reportScore);
 
-                // Only contracts, not drops, update the counter, the online service and the
-                // leaderboards.
-                if (!drop)
-                {
-                    PlayerPrefs.SetInt("stat_contr", PlayerPrefs.GetInt("stat_contr", 0) + 1);
-                    webService.singleton.sendUpdate("contracts", PlayerPrefs.GetInt("stat_contr"));
-                    Social.ReportScore((long)PlayerPrefs.GetInt("stat_contr", 0), "grp.contractsdone", crateComposer.singleton.reportScore);
-
-                    if (PlayerPrefs.GetInt("stat_contr") > 49)
-                        Social.ReportProgress("grp.sign_here", 100, crateComposer.singleton.reportScore);
-
-                }
-                return drps;
-            }
         }
+        return drps;
     }
 
     void createImage(crateDrops.Drops item)
     {
         // Clamping maps state 0 to index 1, so every item gets a quality suffix.
         string q = "_" + crateDrops.qli[Mathf.Clamp(item.state, 1, 5)];
-        bool loaded = true;
+        bool notPooled = true;
         foreach (crateComposer.TexturePool tex in crateComposer.singleton.texturePool)
         {
             if (tex.id + "_new" == item.id || tex.id == item.id || tex.id == item.id + q)
             {
-                Sprite img = tex.sprite;
-                item.spr = img;
-                loaded = false;
+                item.spr = tex.sprite;
+                notPooled = false;
             }
         }
 
-        if (loaded)
+        if (notPooled)
         {
             Texture2D texture = null;
             for (int i = 0; i < GameObject.Find("Crates").transform.childCount; i++)
