@@ -47,7 +47,7 @@ public class crateComposer : MonoBehaviour
     List<ItemDB> badgeItems;
 
     public List<itemBase> contractList = new List<itemBase>();
-    private string[] tp = new string[] { "merc", "comm", "ass", "elite" };
+    private string[] gradeStats = new string[] { "merc", "comm", "ass", "elite" };
     private string[] grade = new string[] { "Mercenary", "Commando", "Assasin", "Elite" };
     public int contractQuality;
 
@@ -127,7 +127,7 @@ public class crateComposer : MonoBehaviour
             DataService.erase();
             updateItemsBase(1);
 
-                PlayerPrefs.SetInt("RunTimes", 1);
+            PlayerPrefs.SetInt("RunTimes", 1);
             PlayerPrefs.SetInt("page", 1);
             PlayerPrefs.SetInt("pages_unlocked", 2);
             main.transform.GetChild(1).Find("pages").GetChild(0).GetComponent<Text>().text = PlayerPrefs.GetInt("page").ToString() + "/" + PlayerPrefs.GetInt("pages_unlocked").ToString();
@@ -645,8 +645,7 @@ public class crateComposer : MonoBehaviour
         if (canDelete)
         {
             canDelete = false;
-            var cb = new ColorBlock();
-            cb = transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors;
+            var cb = transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors;
             cb.highlightedColor = new Color(1, 1, 1);
             cb.normalColor = new Color(1, 1, 1);
             transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors = cb;
@@ -655,8 +654,7 @@ public class crateComposer : MonoBehaviour
         else
         {
             canDelete = true;
-            var cb = new ColorBlock();
-            cb = transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors;
+            var cb = transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors;
             cb.highlightedColor = new Color(0.9882353f, 0.4039216f, 0.2470588f);
             cb.normalColor = new Color(0.9882353f, 0.4039216f, 0.2470588f);
             transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().colors = cb;
@@ -767,10 +765,10 @@ public class crateComposer : MonoBehaviour
         // is exclusive.
         DataService.addItem(drp.id, drp.state, drp.unusual ? UnityEngine.Random.Range(1, 4) : 0, drp.strange);
 
-        // The quality must lie between 1 and 4 to index tp, so each grade keeps its own counter.
-        PlayerPrefs.SetInt("stat_" + tp[drp.quality - 1], PlayerPrefs.GetInt("stat_" + tp[drp.quality - 1], 0) + 1);
+        // The quality must lie between 1 and 4 to index gradeStats, so each grade keeps its own counter.
+        PlayerPrefs.SetInt("stat_" + gradeStats[drp.quality - 1], PlayerPrefs.GetInt("stat_" + gradeStats[drp.quality - 1], 0) + 1);
 
-        if (tp[drp.quality - 1] == "elite")
+        if (gradeStats[drp.quality - 1] == "elite")
         {
             webService.singleton.sendUpdate("elite", PlayerPrefs.GetInt("stat_elite"));
         }
@@ -781,27 +779,27 @@ public class crateComposer : MonoBehaviour
         #region BadgeChecker
         // A badge is earned when every drop of the opened crate exists in the inventory;
         // badgeItems collects one row per distinct item name to be consumed by purgeBadge.
-        var itemz = GameObject.Find("Crates").transform.Find(PlayerPrefs.GetString("crateToOpen", string.Empty)).GetComponent<crateDrops>().drops;
+        var crateItems = GameObject.Find("Crates").transform.Find(PlayerPrefs.GetString("crateToOpen", string.Empty)).GetComponent<crateDrops>().drops;
 
-        bool inItemz = true;
+        bool hasAll = true;
         badgeItems = new List<ItemDB>();
-        foreach (crateDrops.Drops itm in itemz)
+        foreach (crateDrops.Drops itm in crateItems)
         {
             bool exists = false;
             foreach(ItemDB cItem in items)
             {
                 if (cItem.name == itm.id)
                 {
-                    var crateIsAlready = true;
+                    var notListed = true;
                     foreach(ItemDB uItem in badgeItems)
                     {
                         if (uItem.name == cItem.name)
                         {
-                            crateIsAlready = false;
+                            notListed = false;
                         }
                     }
 
-                    if (crateIsAlready)
+                    if (notListed)
                     badgeItems.Add(cItem);
                     exists = true;
                     break;
@@ -810,12 +808,12 @@ public class crateComposer : MonoBehaviour
 
             if (!exists)
             {
-                inItemz = false;
+                hasAll = false;
                 break;
             }
         }
 
-        if (inItemz)
+        if (hasAll)
         {
             badgeCreator.SetActive(true);
             PlayerPrefs.SetInt("badges", PlayerPrefs.GetInt("badges", 0) + 1);
@@ -1007,8 +1005,7 @@ public class crateComposer : MonoBehaviour
         {
             isPlaying = true;
             this.transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().interactable = false;
-            var cb = new ColorBlock();
-            cb = transform.GetChild(0).GetChild(1).GetChild(3).GetComponent<Button>().colors;
+            var cb = transform.GetChild(0).GetChild(1).GetChild(3).GetComponent<Button>().colors;
             cb.highlightedColor = new Color(0.9882353f, 0.4039216f, 0.2470588f);
             cb.normalColor = new Color(0.9882353f, 0.4039216f, 0.2470588f);
             transform.GetChild(0).GetChild(1).GetChild(3).GetComponent<Button>().colors = cb;
@@ -1020,8 +1017,7 @@ public class crateComposer : MonoBehaviour
             isPlaying = false;
             this.transform.GetChild(0).GetChild(1).GetChild(4).GetComponent<Button>().interactable = true;
             this.transform.GetChild(0).GetChild(2).GetChild(1).GetComponent<Button>().interactable = true;
-            var cb = new ColorBlock();
-            cb = transform.GetChild(0).GetChild(1).GetChild(3).GetComponent<Button>().colors;
+            var cb = transform.GetChild(0).GetChild(1).GetChild(3).GetComponent<Button>().colors;
             cb.highlightedColor = new Color(1f, 1f, 1f);
             cb.normalColor = new Color(1f, 1f, 1f);
             transform.GetChild(0).GetChild(1).GetChild(3).GetChild(0).GetComponent<Text>().color = new Color(0.1f, 0.1f, 0.1f);
@@ -1057,10 +1053,10 @@ public class crateComposer : MonoBehaviour
                 //try upgrade random
                 if (valids.Count > 0)
                 {
-                    ItemDB user = valids[UnityEngine.Random.Range(0, valids.Count)];
+                    ItemDB chosen = valids[UnityEngine.Random.Range(0, valids.Count)];
                     foreach (ItemDB itm in items)
                     {
-                        if (user.name == itm.name && user.strange == itm.strange && user.state == itm.state)
+                        if (chosen.name == itm.name && chosen.strange == itm.strange && chosen.state == itm.state)
                         {
                             itm.strange += UnityEngine.Random.Range(1, 3);
                             DataService.update(itm);
@@ -1139,8 +1135,8 @@ public class crateComposer : MonoBehaviour
     {
         collectionPanel.SetActive(true);
         GameObject cntr = GameObject.Find("Crates");
-        List<crateDrops.Drops> items = new List<crateDrops.Drops>();
-        string itemName = string.Empty;
+        List<crateDrops.Drops> crateItems = new List<crateDrops.Drops>();
+        string crateName = string.Empty;
 
         // The first crate whose drops include the selected item sets the list; the last child of
         // Crates is excluded from this search.
@@ -1148,14 +1144,14 @@ public class crateComposer : MonoBehaviour
         {
             foreach (crateDrops.Drops drp in cntr.transform.GetChild(i).GetComponent<crateDrops>().drops)
             {
-                if (itemName == string.Empty)
+                if (crateName == string.Empty)
                 {
                     if (drp.id == collection.item_name)
                     {
-                        itemName = cntr.transform.GetChild(i).name;
-                        items = cntr.transform.GetChild(i).GetComponent<crateDrops>().drops;
+                        crateName = cntr.transform.GetChild(i).name;
+                        crateItems = cntr.transform.GetChild(i).GetComponent<crateDrops>().drops;
 
-                        collectionPanel.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = StringTable.singleton.getTranslation(itemName);
+                        collectionPanel.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = StringTable.singleton.getTranslation(crateName);
                     }
                 }
             }
@@ -1180,10 +1176,10 @@ public class crateComposer : MonoBehaviour
             Destroy(cont.transform.GetChild(i).gameObject);
         }
 
-        if (items.Count > 0)
+        if (crateItems.Count > 0)
         {
             int ordr = 0;
-            foreach (crateDrops.Drops itm in items)
+            foreach (crateDrops.Drops itm in crateItems)
             {
                 bool d = false;
                 foreach (ItemDB i in this.items)
